@@ -843,7 +843,7 @@ namespace FGV_controller
                         // Reset before the scan, so Flag_error is true only if at least one error
                         // bit is set in this frame.
                         Flag_error = false;
-                        for (int k = 35; k < 56; k++)
+                        for (int k = 35; k < 57; k++)
                         {
                             if (0x01 == (bitdata_error[k - 35] & 0x01))
                             {
