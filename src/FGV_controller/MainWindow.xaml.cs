@@ -1330,6 +1330,10 @@ namespace FGV_controller
             timer_Button_liftup.Interval = 200;
             timer_Button_liftdown.Elapsed += new ElapsedEventHandler(this.Button_liftdown_Touching);
             timer_Button_liftdown.Interval = 200;
+            timer_Button_FumikaeAGV.Elapsed += new ElapsedEventHandler(this.Button_FumikaeAGV_Touching);
+            timer_Button_FumikaeAGV.Interval = 200;
+            timer_Button_FumikaeYoko.Elapsed += new ElapsedEventHandler(this.Button_FumikaeYoko_Touching);
+            timer_Button_FumikaeYoko.Interval = 200;
 
             Button_enable_sw.BorderThickness = new Thickness(2, 2, 2, 2);
             Label_error.Visibility = Visibility.Hidden;
