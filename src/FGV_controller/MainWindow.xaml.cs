@@ -2375,6 +2375,8 @@ namespace FGV_controller
             timer_Button_rightforward.Enabled = false;
             timer_Button_liftdown.Enabled = false;
             timer_Button_liftup.Enabled = false;
+            timer_Button_FumikaeAGV.Enabled = false;
+            timer_Button_FumikaeYoko.Enabled = false;
             if (!serial.IsOpen)
             {
             }
