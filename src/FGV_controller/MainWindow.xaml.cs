@@ -1249,6 +1249,16 @@ namespace FGV_controller
                 }
                 catch (Exception)
                 {
+                    // A read timeout or a frame too long for the buffer is a link fault. A port
+                    // closed on purpose also ends the read here, and that is none.
+                    if (serial.IsOpen)
+                    {
+                        Label_error_bluetooth.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            this.Label_error_bluetooth.Content = "！　AGVとの通信不良";
+                            Label_error_bluetooth.Visibility = Visibility.Visible;
+                        }));
+                    }
                 }
             }
         }
@@ -1346,9 +1356,9 @@ namespace FGV_controller
 
             if (source != null)
             {
-                // Converts the window size from device-independent units by the DPI factor before
-                // fitting the 800x1280 layout.
-                mr.Scale(this.Width / source.CompositionTarget.TransformToDevice.M11 / 800.0, this.Height / source.CompositionTarget.TransformToDevice.M22 / 1280.0);
+                // The window size is already in device-independent units, like the 800x1280
+                // layout, so the DPI factor does not enter the scale.
+                mr.Scale(this.Width / 800.0, this.Height / 1280.0);
             }
             else
             {
@@ -1467,8 +1477,9 @@ namespace FGV_controller
                     Label_error_bluetooth.Visibility = Visibility.Hidden;
                     try
                     {
-                        // This runs on every successful selection, and each run adds the handler
-                        // once more.
+                        // The handler from an earlier connection is removed first, so it is
+                        // attached only once however often a vehicle is chosen.
+                        serial.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(Bluetooth_recieved);
                         serial.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(Bluetooth_recieved);
                         serial.Open();
                     }
@@ -3195,6 +3206,7 @@ namespace FGV_controller
                 Label_error_bluetooth.Visibility = Visibility.Hidden;
                 try
                 {
+                    serial.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(Bluetooth_recieved);
                     serial.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(Bluetooth_recieved);
                     serial.Open();
                 }

@@ -60,8 +60,8 @@ namespace FGV_controller
             {
                 while (true)
                 {
-                    // ReadByte blocks for up to ReadTimeout (5000 ms). A TimeoutException is
-                    // caught below, so a stalled link only prints to the debug output.
+                    // ReadByte blocks for up to ReadTimeout (5000 ms). A TimeoutException, like a
+                    // frame too long for the buffer, is caught below and shown as a link fault.
                     receive_data[i] = serial.ReadByte();
                     if (receive_data[i] == 0x0D)
                     {
@@ -105,13 +105,17 @@ namespace FGV_controller
                 int Flag_number = 0;
                 int Slavedata_number = 3;
                 // Each slave owns three consecutive bytes starting at index 57. For example,
-                // slave_num 0 reads bytes 57..59 and slave_num 2 reads bytes 63..65.
+                // slave_num 0 reads bytes 57..59 and slave_num 2 reads bytes 63..65. The data ends
+                // at index 76, so slave_num 6 has only bytes 75 and 76; its third byte would be
+                // the CR at index 77 and reads as 0 instead.
                 int Slavedata_first = (3 * slave_num) + 57;
                 // Bits are unpacked LSB first. Bit b of byte s becomes Flag_IO_check[8*s + b], so
                 // the three bytes fill all 24 flags in order.
                 for (int s = 0; s < Slavedata_number; s++)
                 {
                     data_slave = (byte)Convert.ToInt32(receive_data[Slavedata_first + s]);
+                    if (Slavedata_first + s == 77)
+                        data_slave = 0;
                     if ((data_slave & 0x01) == 0x01)    //DI No.1 
                         Flag_IO_check[Flag_number++] = true;
                     else
@@ -176,6 +180,13 @@ namespace FGV_controller
             }catch(Exception ex)
             {
                 Debug.Print(ex.ToString()+" エラー.");
+                // A port closed on purpose also ends the read here; that is no link fault.
+                if (serial.IsOpen)
+                    Label_error_bluetooth_win2.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        Label_error_bluetooth_win2.Content = "！　AGVとの通信不良";
+                        Label_error_bluetooth_win2.Visibility = Visibility.Visible;
+                    }));
                 return;
             }
 
@@ -227,10 +238,9 @@ namespace FGV_controller
             var presentationSource = PresentationSource.FromVisual(this);
             if (presentationSource != null)
             {
-                // Width and Height are divided by the DPI scale (M11, M22) before the design-size
-                // ratio. The fallback below skips the DPI division when the window has no
-                // presentation source yet.
-                mtx.Scale(this.Width / presentationSource.CompositionTarget.TransformToDevice.M11 / 800, this.Height / presentationSource.CompositionTarget.TransformToDevice.M22 / 1280);
+                // Width and Height are already device-independent, like the 800 x 1280 design
+                // size, so the DPI scale (M11, M22) does not enter the ratio.
+                mtx.Scale(this.Width / 800, this.Height / 1280);
             }
             else
             {
