@@ -2466,7 +2466,7 @@ namespace FGV_controller
             };
         }
 
-        private void Button_oedercrear_Down(object sender, RoutedEventArgs e)
+        private void Button_orderclear_Down(object sender, RoutedEventArgs e)
         {
             touching1 = true;
             if (!serial.IsOpen)
@@ -3148,7 +3148,7 @@ namespace FGV_controller
             touching1 = true;
             if (Button_enable_sw.AreAnyTouchesOver)
             {
-                Bluethooth_reconnect();
+                Bluetooth_reconnect();
             }
         }
 
@@ -3156,7 +3156,7 @@ namespace FGV_controller
         {
             if (!touching1)
             {
-                Bluethooth_reconnect();
+                Bluetooth_reconnect();
             }
         }
 
@@ -3164,7 +3164,7 @@ namespace FGV_controller
         /// Reopens the currently selected port with the same settings as the selection handler.
         /// Index 0 has no port, so nothing happens there.
         /// </summary>
-        private void Bluethooth_reconnect()
+        private void Bluetooth_reconnect()
         {
             if (ComboBox_AGVnumber.SelectedIndex == 0)
             {
