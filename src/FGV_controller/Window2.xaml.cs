@@ -113,7 +113,7 @@ namespace FGV_controller
                 // the three bytes fill all 24 flags in order.
                 for (int s = 0; s < Slavedata_number; s++)
                 {
-                    data_slave = (byte)Convert.ToInt32(receive_data[Slavedata_first + s]);
+                    data_slave = (byte)receive_data[Slavedata_first + s];
                     if (Slavedata_first + s == 77)
                         data_slave = 0;
                     if ((data_slave & 0x01) == 0x01)    //DI No.1 

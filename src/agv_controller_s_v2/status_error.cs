@@ -254,7 +254,7 @@ namespace agv_controller_s_v2
             // The bound is a literal 176, not the array length, so it must stay equal to the size
             // of both er and error_name. A larger value throws IndexOutOfRangeException, and a
             // smaller one silently skips the last flags.
-            for (int j = 0; j < (176); j++)
+            for (int j = 0; j < 176; j++)
             {
                 if (er[j])
                 {
