@@ -1352,18 +1352,9 @@ namespace FGV_controller
 
             // ウィンドウの倍率を変更
             Matrix mr = new Matrix();
-            PresentationSource source = PresentationSource.FromVisual(this);
-
-            if (source != null)
-            {
-                // The window size is already in device-independent units, like the 800x1280
-                // layout, so the DPI factor does not enter the scale.
-                mr.Scale(this.Width / 800.0, this.Height / 1280.0);
-            }
-            else
-            {
-                mr.Scale(this.Width / 800.0, this.Height / 1280.0);
-            }
+            // The window size is already in device-independent units, like the 800x1280
+            // layout, so the DPI factor does not enter the scale.
+            mr.Scale(this.Width / 800.0, this.Height / 1280.0);
             mtrans.Matrix = mr;
 
             //フルスクリーン表示に変更

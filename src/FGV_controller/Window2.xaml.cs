@@ -235,17 +235,9 @@ namespace FGV_controller
             Label_error_bluetooth_win2.Visibility = Visibility.Hidden;
 
             Matrix mtx = new Matrix();
-            var presentationSource = PresentationSource.FromVisual(this);
-            if (presentationSource != null)
-            {
-                // Width and Height are already device-independent, like the 800 x 1280 design
-                // size, so the DPI scale (M11, M22) does not enter the ratio.
-                mtx.Scale(this.Width / 800, this.Height / 1280);
-            }
-            else
-            {
-                mtx.Scale(this.Width / 800, this.Height / 1280);
-            }
+            // Width and Height are already device-independent, like the 800 x 1280 design
+            // size, so the DPI scale does not enter the ratio.
+            mtx.Scale(this.Width / 800, this.Height / 1280);
             mtrans.Matrix = mtx;
             WindowStyle = WindowStyle.None;
 
